@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Options;
+using Volo.Abp.AdminConsole.Settings;
 using Volo.Abp.AspNetCore.Mvc;
 using Volo.Abp.Settings;
 
@@ -38,17 +39,17 @@ public class AdminConsoleConfigController : AbpController
             : $"{backendOrigin}{pathBase}/admin-console/";
         var silentRedirectUri = adminConsolePath + "silent-renew.html";
 
-        var applicationName = await GetSettingOrNullAsync("AdminConsole.Customization.ApplicationName")
+        var applicationName = await GetSettingOrNullAsync(AdminConsoleCustomizationSettingNames.ApplicationName)
             ?? _options.ApplicationName;
 
-        var logoUrl = await GetSettingOrNullAsync("AdminConsole.Customization.LogoUrl")
+        var logoUrl = await GetSettingOrNullAsync(AdminConsoleCustomizationSettingNames.LogoUrl)
             ?? NormalizeValue(_options.LogoUrl);
 
-        var initialThemeRaw = await GetSettingOrNullAsync("AdminConsole.Customization.InitialTheme")
+        var initialThemeRaw = await GetSettingOrNullAsync(AdminConsoleCustomizationSettingNames.InitialTheme)
             ?? _options.InitialTheme;
         var initialTheme = AdminConsoleInitialThemeNormalizer.NormalizeForConfig(initialThemeRaw);
 
-        var themeOverrideCssPath = await GetSettingOrNullAsync("AdminConsole.Customization.ThemeOverrideCssPath")
+        var themeOverrideCssPath = await GetSettingOrNullAsync(AdminConsoleCustomizationSettingNames.ThemeOverrideCssPath)
             ?? NormalizeValue(_options.ThemeOverrideCssPath);
 
         return Ok(new

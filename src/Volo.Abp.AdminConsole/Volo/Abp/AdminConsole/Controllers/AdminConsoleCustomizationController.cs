@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Options;
 using Volo.Abp.AdminConsole.Customization;
+using Volo.Abp.AdminConsole.Settings;
 using Volo.Abp.AspNetCore.Mvc;
 using Volo.Abp.Authorization;
 using Volo.Abp.SettingManagement;
@@ -44,16 +45,16 @@ public class AdminConsoleCustomizationController : AbpController
         var normalizedTheme = NormalizeTheme(input.InitialTheme);
 
         await _settingManager.SetForCurrentTenantAsync(
-            "AdminConsole.Customization.ApplicationName",
+            AdminConsoleCustomizationSettingNames.ApplicationName,
             NormalizeValue(input.ApplicationName) ?? string.Empty);
         await _settingManager.SetForCurrentTenantAsync(
-            "AdminConsole.Customization.LogoUrl",
+            AdminConsoleCustomizationSettingNames.LogoUrl,
             NormalizeValue(input.LogoUrl) ?? string.Empty);
         await _settingManager.SetForCurrentTenantAsync(
-            "AdminConsole.Customization.InitialTheme",
+            AdminConsoleCustomizationSettingNames.InitialTheme,
             normalizedTheme ?? string.Empty);
         await _settingManager.SetForCurrentTenantAsync(
-            "AdminConsole.Customization.ThemeOverrideCssPath",
+            AdminConsoleCustomizationSettingNames.ThemeOverrideCssPath,
             NormalizeValue(input.ThemeOverrideCssPath) ?? string.Empty);
 
         return await GetDtoAsync();
@@ -76,10 +77,10 @@ public class AdminConsoleCustomizationController : AbpController
 
     private async Task<AdminConsoleCustomizationDto> GetDtoAsync()
     {
-        var applicationName = NormalizeValue(await _settingProvider.GetOrNullAsync("AdminConsole.Customization.ApplicationName"));
-        var logoUrl = NormalizeValue(await _settingProvider.GetOrNullAsync("AdminConsole.Customization.LogoUrl"));
-        var initialTheme = NormalizeTheme(await _settingProvider.GetOrNullAsync("AdminConsole.Customization.InitialTheme"));
-        var themeOverrideCssPath = NormalizeValue(await _settingProvider.GetOrNullAsync("AdminConsole.Customization.ThemeOverrideCssPath"));
+        var applicationName = NormalizeValue(await _settingProvider.GetOrNullAsync(AdminConsoleCustomizationSettingNames.ApplicationName));
+        var logoUrl = NormalizeValue(await _settingProvider.GetOrNullAsync(AdminConsoleCustomizationSettingNames.LogoUrl));
+        var initialTheme = NormalizeTheme(await _settingProvider.GetOrNullAsync(AdminConsoleCustomizationSettingNames.InitialTheme));
+        var themeOverrideCssPath = NormalizeValue(await _settingProvider.GetOrNullAsync(AdminConsoleCustomizationSettingNames.ThemeOverrideCssPath));
 
         return new AdminConsoleCustomizationDto
         {

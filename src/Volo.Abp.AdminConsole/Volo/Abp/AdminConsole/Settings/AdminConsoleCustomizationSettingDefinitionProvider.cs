@@ -7,13 +7,13 @@ public class AdminConsoleCustomizationSettingDefinitionProvider : SettingDefinit
     public override void Define(ISettingDefinitionContext context)
     {
         context.Add(
-            new SettingDefinition("AdminConsole.Customization.ApplicationName")
+            new SettingDefinition(AdminConsoleCustomizationSettingNames.ApplicationName)
                 .WithProviders(TenantSettingValueProvider.ProviderName, GlobalSettingValueProvider.ProviderName, ConfigurationSettingValueProvider.ProviderName),
-            new SettingDefinition("AdminConsole.Customization.LogoUrl")
+            new SettingDefinition(AdminConsoleCustomizationSettingNames.LogoUrl)
                 .WithProviders(TenantSettingValueProvider.ProviderName, GlobalSettingValueProvider.ProviderName, ConfigurationSettingValueProvider.ProviderName),
-            new SettingDefinition("AdminConsole.Customization.InitialTheme")
+            new SettingDefinition(AdminConsoleCustomizationSettingNames.InitialTheme)
                 .WithProviders(TenantSettingValueProvider.ProviderName, GlobalSettingValueProvider.ProviderName, ConfigurationSettingValueProvider.ProviderName),
-            new SettingDefinition("AdminConsole.Customization.ThemeOverrideCssPath")
+            new SettingDefinition(AdminConsoleCustomizationSettingNames.ThemeOverrideCssPath)
                 .WithProviders(TenantSettingValueProvider.ProviderName, GlobalSettingValueProvider.ProviderName, ConfigurationSettingValueProvider.ProviderName)
         );
     }
