@@ -93,8 +93,7 @@ public class AdminConsoleConfigController : AbpController
 
     private async Task<string?> GetSettingOrNullAsync(string settingName)
     {
-        var cached = await _settingProvider.GetOrNullAsync(settingName);
-        return NormalizeValue(cached);
+        return NormalizeValue(await _settingProvider.GetOrNullAsync(settingName));
     }
 
     private static string? NormalizeValue(string? value)

@@ -103,7 +103,7 @@ public class AdminConsoleSpaMiddleware
 
         if (!string.IsNullOrWhiteSpace(themeOverrideCssPath))
         {
-            html = InjectThemeOverrideCssLink(html, themeOverrideCssPath!);
+            html = InjectThemeOverrideCssLink(html, themeOverrideCssPath);
         }
 
         html = ApplyApplicationNameToHtml(html, _options.ApplicationName);
